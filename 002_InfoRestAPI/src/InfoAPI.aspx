@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="InfoAPI.aspx.cs" Inherits="InfoRestAPI.InfoAPI" %>
