@@ -90,17 +90,21 @@ namespace InfoRestAPI
                     Response.AppendHeader("X-Extension", System.IO.Path.GetExtension(fileName).Trim(new[] { ' ', '.' }));
 
                     string linija;
-                    var sr = new System.IO.StreamReader(headersFileName);
-                    while ((linija = sr.ReadLine()) != null)
+                    using (var sr = new System.IO.StreamReader(headersFileName))
                     {
-                        var keyValue = linija.Split(new[] { ':' }, 2);
-                        Response.AppendHeader(keyValue[0].Trim(), keyValue[1].Trim());
-                        if (keyValue[0].Trim() == "Content-Type")
+                        while ((linija = sr.ReadLine()) != null)
                         {
-                            Response.ContentType = keyValue[1];
+                            var keyValue = linija.Split(new[] { ':' }, 2);
+                            if (keyValue.Length < 2)
+                                continue;
+                            Response.AppendHeader(keyValue[0].Trim(), keyValue[1].Trim());
+                            if (keyValue[0].Trim() == "Content-Type")
+                            {
+                                Response.ContentType = keyValue[1];
+                            }
                         }
+                        sr.Close();
                     }
-                    sr.Close();
                     return;
                 }
                 if (HandleDeserializeParam(odgovor))

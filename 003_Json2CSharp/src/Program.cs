@@ -71,8 +71,7 @@ namespace Json2CSharp
             }
 
 
-            // The reader is never disposed, so the file handle stays open until the process ends.
-            string json = new System.IO.StreamReader(jsonFile).ReadToEnd();
+            string json = System.IO.File.ReadAllText(jsonFile);
 
             var generator = new JsonClassGenerator();
             generator.Example = json;
@@ -109,14 +108,15 @@ namespace Json2CSharp
             generator.AppPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             generator.DictFile = dict;
             generator.SummaryInDocumentation = checkSummary;
-            // Any failure during generation is swallowed, so the tool exits normally and prints
-            // nothing.
+            // A failure during generation is printed and the tool exits with code 1.
             try
             {
                 generator.GenerateClasses();
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Console.Error.WriteLine(exception.Message);
+                Environment.ExitCode = 1;
             }
         }
     }
