@@ -21,7 +21,7 @@ http {
   }
 }
 CONF
-fastcgi-mono-server4 /applications=/InfoAPI:$root/001_InfoAPI/src/,/InfoRestAPI:$root/002_InfoRestAPI/src/ /socket=tcp:127.0.0.1:9001 &
+fastcgi-mono-server4 /applications=/InfoAPI:$root/InfoAPI/src/,/InfoRestAPI:$root/InfoRestAPI/src/ /socket=tcp:127.0.0.1:9001 &
 nginx -p "$run" -c "$run/nginx.conf" &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 until (: > /dev/tcp/127.0.0.1/9001 && : > /dev/tcp/127.0.0.1/$PORT) 2>/dev/null; do sleep 1; done

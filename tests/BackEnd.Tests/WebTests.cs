@@ -72,7 +72,7 @@ namespace BackEnd.Tests
         [Fact]
         public async Task UnreadableAnswerIsReportedAndLogged()
         {
-            var log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_InfoRestAPI/src/errorLog.txt");
+            var log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../InfoRestAPI/src/errorLog.txt");
             var before = File.Exists(log) ? new FileInfo(log).Length : 0;
             Assert.StartsWith("{\"oicf_interface_error\":", await (await Post("not json")).Content.ReadAsStringAsync());
             Assert.True(new FileInfo(log).Length > before);
