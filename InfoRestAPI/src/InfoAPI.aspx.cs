@@ -48,15 +48,15 @@ namespace InfoRestAPI
                     return;
                 }
 
-                var depugLevel = 0;
-                int.TryParse(_debuglevel, out depugLevel);
+                var debugLevel = 0;
+                int.TryParse(_debuglevel, out debugLevel);
 
                 var odgovor = string.Empty;
                 try
                 {
                     odgovor = _toicf.Execute2018(
                         _json,
-                        depugLevel,
+                        debugLevel,
                         _debugsections,
                         _serverVars,
                         _apiVersion,
