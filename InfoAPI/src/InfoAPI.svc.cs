@@ -23,7 +23,7 @@ namespace InfoAPI
             string response = toicf.Execute(requestoutputformat);
             // Each call creates or truncates the same file, so concurrent calls overwrite one
             // another. The folder must already exist, or this throws.
-            using (StreamWriter outputFile = new StreamWriter(path + @"\\Podaci.data"))
+            using (StreamWriter outputFile = new StreamWriter(path + @"\Podaci.data"))
             {
                 outputFile.Write(response);
             }
